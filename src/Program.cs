@@ -10,8 +10,8 @@ namespace zz_api_doccreate_demo
 {
     class Program
     {
-        static string connectionstring = "data source=dbserver.example\\sqlinstance;initial catalog=edoka_dms;packet size=4096;user id=sa;password=<password>";
-        static string unterschriftenpath = @"E:\Software-Projekte\OnDoc\Unterschriften\";
+        static string connectionstring = Environment.GetEnvironmentVariable("CONNECTIONSTRING") ?? "data source=dbserver.example\\sqlinstance;initial catalog=edoka_dms;packet size=4096;user id=sa;password=<password>";
+        static string unterschriftenpath = Environment.GetEnvironmentVariable("UNTERSCHRIFTENPATH") ?? @"E:\Software-Projekte\OnDoc\Unterschriften\";
 
         private static readonly Random _random = new Random();
 
@@ -19,7 +19,7 @@ namespace zz_api_doccreate_demo
         static void Main(string[] args)
         {
             bool atacher_added = false;
-            string x = File.ReadAllText(@"E:\Software-Projekte\OnDoc\APIJson\PAKET.json");  //json input
+            string x = File.ReadAllText(args.Length > 0 ? args[0] : @"E:\Software-Projekte\OnDoc\APIJson\PAKET.json");  //json input
 
             DokumentCreate paket = new DokumentCreate();
 
@@ -31,6 +31,7 @@ namespace zz_api_doccreate_demo
             if (msg != "")
             {
                 Console.WriteLine(msg);
+                return;
             }
 
             foreach (APIDokument dokument in paket.Dokumente)
@@ -44,6 +45,9 @@ namespace zz_api_doccreate_demo
                 }
                 dokument.DokumentID = create_paketdoc(dokument, paket, "");
             }
+
+            foreach (APIDokument dokument in paket.Dokumente)
+                Console.WriteLine(dokument.DokumentID);
         }
 
         private static string CreatePaket_Verify(ref DokumentCreate paket)
@@ -54,9 +58,8 @@ namespace zz_api_doccreate_demo
                 foreach (APIDokument dokument in paket.Dokumente)
                 {
                     docnr++;
-                    // In this loop only the first document carrying PDFDoc is checked: after its
-                    // partner and template-type checks the loop breaks, so every later document in
-                    // the package is skipped by all validation below.
+                    // A document carrying PDFDoc only gets the partner and template-type checks;
+                    // the loop goes on with the next document.
                     if (dokument.PDFDoc != null && dokument.PDFDoc.Length > 0)
                     {
                         // docnr counts from 1, so this rejects a package whose very first document
@@ -77,7 +80,7 @@ namespace zz_api_doccreate_demo
                         {
                             return "Vorlagentyp muss bei PDF-Dokumenten '0' sein";
                         }
-                        break;
+                        continue;
                     }
                     
                     if (!ParamCheck("partnernr", dokument.Partnernr.ToString()))
@@ -85,10 +88,7 @@ namespace zz_api_doccreate_demo
                         return "Partnernr " + dokument.Partnernr + " ist ungültig";
                     }
                     
-                    // With PDFDoc null rather than empty this condition is false even when
-                    // VorlagenTypID is empty; the "dokumenttyp" check below then rejects the empty
-                    // value because it does not parse as a number.
-                    if (dokument.VorlagenTypID == "" && dokument.PDFDoc == "")
+                    if (dokument.VorlagenTypID == "" && string.IsNullOrEmpty(dokument.PDFDoc))
                     {
                         return "Vorlagentyp emptry und PDFDoc empty";
                     }
@@ -98,7 +98,7 @@ namespace zz_api_doccreate_demo
                         return "Vorlagentyp " + dokument.VorlagenTypID + " ist ungültig";
                     }
 
-                    if (!ParamCheck("tgnr", dokument.TGNrErsteller))
+                    if (!ParamCheck("tgcreator", dokument.TGNrErsteller))
                     {
                         return "TGNr-Ersteller " + dokument.TGNrErsteller + " ist ungültig";
                     }
@@ -270,9 +270,8 @@ namespace zz_api_doccreate_demo
                 }
 
                 // ConfirmationMail must be "Yes", "No" or "" after the check above, so ToUpper
-                // only matters for "Yes". A null address throws here, and the catch turns that
-                // into the exception message.
-                if (paket.ConfirmationMail.ToUpper() == "YES" && paket.ConfirmationMailAddress.ToString() == "")
+                // only matters for "Yes". A missing (null) address counts as empty.
+                if (paket.ConfirmationMail.ToUpper() == "YES" && string.IsNullOrEmpty(paket.ConfirmationMailAddress))
                 {
                     return "E-Mailadresse für Confirmation fehlt";
                 }
@@ -476,55 +475,6 @@ namespace zz_api_doccreate_demo
                     clsdata.barcode_width = Convert.ToInt32(db.dsdaten.Tables[0].Rows[0]["bcw"]);
                     clsdata.barcode_height = Convert.ToInt32(db.dsdaten.Tables[0].Rows[0]["bch"]);
                 }
-
-                if (clsdata.barcode_type == "1")
-                {
-                    DatabaseClient db_sp = new DatabaseClient(connectionstring);
-                    db_sp.clear_parameter();
-                    // dokumentid is still "" at this point, because the record is only created
-                    // further down.
-                    db_sp.add_parameter("@dokumentid", dokumentid);
-                    db_sp.add_parameter("@DokumentidBR", "");
-                    db_sp.add_parameter("@BARCODEFONTNAME", "");
-                    db_sp.add_parameter("@BARCODEFONTSIZE", "");
-                    db_sp.add_parameter("@BarcodeKantenlaenge", "");
-
-                    db_sp.Get_Tabledata("sp_get_OnDoc_barcodetype_and_value", true, false);
-
-                    clsdata.barcode_content = db_sp.dsdaten.Tables[0].Rows[0][1].ToString();
-                    clsdata.barcode_formatn = db_sp.dsdaten.Tables[0].Rows[0][3].ToString();
-                    clsdata.barcode_text = db_sp.dsdaten.Tables[0].Rows[0][4].ToString();
-                    clsdata.barcode_kantenlaenge = db_sp.dsdaten.Tables[0].Rows[0][5].ToString();
-                    clsdata.Zusatz_Font = db_sp.dsdaten.Tables[0].Rows[0][6].ToString();
-                    clsdata.Zusatz_FontSize = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0][7]);
-                    clsdata.barcode_width = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0][8]);
-                    clsdata.barcode_height = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0][9]);
-
-                    // The stored procedure may change width and height, so the mapping lookup is
-                    // repeated with the updated size.
-                    sqlmapping = "select bcpt, bcpl, bcw, bch, bchorizontal from OnDocBarcodeMpping ";
-                    sqlmapping += "where orig_bcpt = " + clsdata.barcode_top + " and orig_bcpl=" + clsdata.barcode_left + " ";
-                    sqlmapping += "and orig_bcw=" + clsdata.barcode_width + " and orig_bch=" + clsdata.barcode_height;
-
-                    db_sp.Get_Tabledata(sqlmapping);
-                    if (db_sp.dsdaten.Tables[0].Rows.Count > 0)
-                    {
-                        clsdata.barcode_left = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0]["bcpl"]);
-                        clsdata.barcode_top = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0]["bcpt"]);
-                        clsdata.barcode_width = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0]["bcw"]);
-                        clsdata.barcode_height = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0]["bch"]);
-                    }
-                }
-
-                // This runs after the type "1" branch and overwrites Zusatz_Font and
-                // Zusatz_FontSize taken from the stored procedure, so the application parameters
-                // win.
-                db.Get_Tabledata("Select * from ondoc_appparams");
-                clsdata.barcode_font = db.dsdaten.Tables[0].Rows[0]["barcodefont"].ToString();
-                clsdata.barcode_fontsize = Convert.ToInt32(db.dsdaten.Tables[0].Rows[0]["barcodefontsize"].ToString());
-                clsdata.Zusatz_Font = db.dsdaten.Tables[0].Rows[0]["Zusatzfont"].ToString();
-                clsdata.Zusatz_FontSize = Convert.ToInt32(db.dsdaten.Tables[0].Rows[0]["ZusatzfontSize"].ToString());
-                clsdata.barcode_textposition = db.dsdaten.Tables[0].Rows[0]["barcodetextposition"].ToString();
             }
 
             clsdocgendata form = new clsdocgendata();
@@ -666,6 +616,58 @@ namespace zz_api_doccreate_demo
             dokumentid = db.Create_EDOKA_Doc(clsdata);
 
             clsdata.Dokumentid = dokumentid;
+
+            // The barcode's type "1" values are read for the created record, so that they carry
+            // its ID.
+            if (clsdata.Barcode == true)
+            {
+                if (clsdata.barcode_type == "1")
+                {
+                    DatabaseClient db_sp = new DatabaseClient(connectionstring);
+                    db_sp.clear_parameter();
+                    db_sp.add_parameter("@dokumentid", dokumentid);
+                    db_sp.add_parameter("@DokumentidBR", "");
+                    db_sp.add_parameter("@BARCODEFONTNAME", "");
+                    db_sp.add_parameter("@BARCODEFONTSIZE", "");
+                    db_sp.add_parameter("@BarcodeKantenlaenge", "");
+
+                    db_sp.Get_Tabledata("sp_get_OnDoc_barcodetype_and_value", true, false);
+
+                    clsdata.barcode_content = db_sp.dsdaten.Tables[0].Rows[0][1].ToString();
+                    clsdata.barcode_formatn = db_sp.dsdaten.Tables[0].Rows[0][3].ToString();
+                    clsdata.barcode_text = db_sp.dsdaten.Tables[0].Rows[0][4].ToString();
+                    clsdata.barcode_kantenlaenge = db_sp.dsdaten.Tables[0].Rows[0][5].ToString();
+                    clsdata.Zusatz_Font = db_sp.dsdaten.Tables[0].Rows[0][6].ToString();
+                    clsdata.Zusatz_FontSize = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0][7]);
+                    clsdata.barcode_width = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0][8]);
+                    clsdata.barcode_height = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0][9]);
+
+                    // The stored procedure may change width and height, so the mapping lookup is
+                    // repeated with the updated size.
+                    string sqlmapping = "select bcpt, bcpl, bcw, bch, bchorizontal from OnDocBarcodeMpping ";
+                    sqlmapping += "where orig_bcpt = " + clsdata.barcode_top + " and orig_bcpl=" + clsdata.barcode_left + " ";
+                    sqlmapping += "and orig_bcw=" + clsdata.barcode_width + " and orig_bch=" + clsdata.barcode_height;
+
+                    db_sp.Get_Tabledata(sqlmapping);
+                    if (db_sp.dsdaten.Tables[0].Rows.Count > 0)
+                    {
+                        clsdata.barcode_left = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0]["bcpl"]);
+                        clsdata.barcode_top = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0]["bcpt"]);
+                        clsdata.barcode_width = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0]["bcw"]);
+                        clsdata.barcode_height = Convert.ToInt32(db_sp.dsdaten.Tables[0].Rows[0]["bch"]);
+                    }
+                }
+
+                // This runs after the type "1" branch and overwrites Zusatz_Font and
+                // Zusatz_FontSize taken from the stored procedure, so the application parameters
+                // win.
+                db.Get_Tabledata("Select * from ondoc_appparams");
+                clsdata.barcode_font = db.dsdaten.Tables[0].Rows[0]["barcodefont"].ToString();
+                clsdata.barcode_fontsize = Convert.ToInt32(db.dsdaten.Tables[0].Rows[0]["barcodefontsize"].ToString());
+                clsdata.Zusatz_Font = db.dsdaten.Tables[0].Rows[0]["Zusatzfont"].ToString();
+                clsdata.Zusatz_FontSize = Convert.ToInt32(db.dsdaten.Tables[0].Rows[0]["ZusatzfontSize"].ToString());
+                clsdata.barcode_textposition = db.dsdaten.Tables[0].Rows[0]["barcodetextposition"].ToString();
+            }
 
             DocGenerator_from_EDOKA gendok = new DocGenerator_from_EDOKA(connectionstring, "", key.ToString());
             clsdok doq = new clsdok("", "", "", "");
