@@ -47,15 +47,16 @@ namespace tests
             return ausgabe.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(z => z.TrimEnd('\r')).ToArray();
         }
 
-        static DataRow Record(string sql)
+        static DataRow Record(string sql, string dokumentid = "")
         {
             DatabaseClient db = new DatabaseClient(Verbindung);
+            db.add_parameter("@dokumentid", dokumentid);
             db.Get_Tabledata(sql);
             return db.dsdaten.Tables[0].Rows[0];
         }
 
         static WordprocessingDocument Word(string dokumentid) =>
-            WordprocessingDocument.Open(new MemoryStream((byte[])Record("select dokument from dokument where dokumentid='" + dokumentid + "'")[0]), false);
+            WordprocessingDocument.Open(new MemoryStream((byte[])Record("select dokument from dokument where dokumentid=@dokumentid", dokumentid)[0]), false);
 
         [Fact]
         public void Pruefung_meldet_die_erste_verletzte_Regel_und_erstellt_nichts()
@@ -99,7 +100,7 @@ namespace tests
 
             Assert.Equal(3, ids.Length);
             Assert.Matches("^ATT[A-Z]{19}$", ids[2]);
-            DataRow brief = Record("select * from dokument where dokumentid='" + ids[0] + "'");
+            DataRow brief = Record("select * from dokument where dokumentid=@dokumentid", ids[0]);
             Assert.Equal(new object[] { 1001L, 100, 1, 2, 2, 10, 1, 2, -1, "13.12.2026", "01.01.1900", "Auftragsbestätigung", 0, 0, 0 },
                 brief.ItemArray.Skip(1).Take(15).ToArray());
             using (WordprocessingDocument word = Word(ids[0]))
@@ -135,7 +136,7 @@ namespace tests
 
             string id = Starten(paket).Single();
 
-            Assert.Equal(new object[] { -1, -1 }, Record("select unterschrift_links, unterschrift_rechts from dokument where dokumentid='" + id + "'").ItemArray);
+            Assert.Equal(new object[] { -1, -1 }, Record("select unterschrift_links, unterschrift_rechts from dokument where dokumentid=@dokumentid", id).ItemArray);
             using WordprocessingDocument word = Word(id);
             string text = word.MainDocumentPart.Document.Body.InnerText;
             Assert.Contains("Betreff: Liebe Damen und Herren", text);
@@ -157,7 +158,7 @@ namespace tests
         {
             string id = Starten(Ein_Dokument("PDF", d => { })).Single();
 
-            byte[] datei = (byte[])Record("select dokument from dokument where dokumentid='" + id + "'")[0];
+            byte[] datei = (byte[])Record("select dokument from dokument where dokumentid=@dokumentid", id)[0];
             Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(datei, 0, 4));
         }
 
@@ -180,7 +181,7 @@ namespace tests
         {
             string id = Starten(Ein_Dokument("PDF", d => d["FaksimileUnterschrift"] = "Yes")).Single();
 
-            Assert.Equal(new object[] { 1, 1, 1 }, Record("select approval1, approval2, approved from dokument where dokumentid='" + id + "'").ItemArray);
+            Assert.Equal(new object[] { 1, 1, 1 }, Record("select approval1, approval2, approved from dokument where dokumentid=@dokumentid", id).ItemArray);
             using WordprocessingDocument word = Word(id);
             Assert.Equal(2, word.MainDocumentPart.ImageParts.Count(b => b.ContentType == "image/jpeg"));
             string xml = word.MainDocumentPart.Document.OuterXml;
