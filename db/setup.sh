@@ -5,7 +5,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 pg_ctlcluster 15 main start >/dev/null 2>&1 || pg_ctlcluster 15 main status >/dev/null
 psql_pg() { runuser -u postgres -- psql -v ON_ERROR_STOP=1 -q "$@"; }
-psql_pg -c "drop database if exists edoka_dms" -c "drop role if exists edoka" \
+psql_pg -c "set client_min_messages = warning" -c "drop database if exists edoka_dms" -c "drop role if exists edoka" \
         -c "create role edoka login password 'edoka'" -c "create database edoka_dms owner edoka"
 export PGPASSWORD=edoka
 psql -h localhost -U edoka -d edoka_dms -v ON_ERROR_STOP=1 -q -f schema.sql -f beispiel.sql \
