@@ -109,17 +109,20 @@ returns table (barcodetype text, content text, dokumentidbr text, formatn text, 
 language sql as $$
     select v.barcodetype::text,
            d.dokumentid || '|' || d.partnernr || '|' || d.dokumenttypnr,
-           coalesce(nullif("DokumentidBR", ''), regexp_replace(d.dokumentid, '(.{4})(?!$)', '\1 ', 'g')),
+           k.br,
            'DataMatrix',
-           'Dok. ' || coalesce(nullif("DokumentidBR", ''), regexp_replace(d.dokumentid, '(.{4})(?!$)', '\1 ', 'g')),
-           coalesce(nullif("BarcodeKantenlaenge", ''), least(v.bcw, v.bch)::text),
+           'Dok. ' || k.br,
+           k.kante::text,
            coalesce(nullif("BARCODEFONTNAME", ''), a.zusatzfont),
            coalesce(nullif("BARCODEFONTSIZE", '')::integer, a.zusatzfontsize),
-           coalesce(nullif("BarcodeKantenlaenge", '')::integer, least(v.bcw, v.bch)),
-           coalesce(nullif("BarcodeKantenlaenge", '')::integer, least(v.bcw, v.bch))
+           k.kante,
+           k.kante
     from dokument d
     join dokumenttyp t on t.dokumenttypnr = d.dokumenttypnr
     join office_vorlage v on v.office_vorlagenr = t.office_vorlagenr
     cross join (select * from ondoc_appparams limit 1) a
+    cross join lateral (select
+        coalesce(nullif("DokumentidBR", ''), regexp_replace(d.dokumentid, '(.{4})(?!$)', '\1 ', 'g')) as br,
+        coalesce(nullif("BarcodeKantenlaenge", '')::integer, least(v.bcw, v.bch)) as kante) k
     where d.dokumentid = sp_get_OnDoc_barcodetype_and_value.dokumentid
 $$;
