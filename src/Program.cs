@@ -19,11 +19,11 @@ namespace zz_api_doccreate_demo
         static void Main(string[] args)
         {
             bool atacher_added = false;
-            string x = File.ReadAllText(args.Length > 0 ? args[0] : @"E:\Software-Projekte\OnDoc\APIJson\PAKET.json");  //json input
+            string json = File.ReadAllText(args.Length > 0 ? args[0] : @"E:\Software-Projekte\OnDoc\APIJson\PAKET.json");
 
             DokumentCreate paket = new DokumentCreate();
 
-            paket = JsonConvert.DeserializeObject<DokumentCreate>(x);
+            paket = JsonConvert.DeserializeObject<DokumentCreate>(json);
             string msg = "";
 
             msg = CreatePaket_Verify(ref paket);
