@@ -38,7 +38,7 @@ namespace zz_api_doccreate_demo
             {
                 if (dokument.PDFDoc != "" && dokument.PDFDoc != null)
                 { 
-                    string id = "ATT" + (RandomString(19, false)).ToString();
+                    string id = "ATT" + RandomString(19, false);
                     dokument.DokumentID = id;
                     atacher_added = true;
                     continue;
@@ -146,16 +146,16 @@ namespace zz_api_doccreate_demo
                     // Empty signer numbers are normalised to "-1" before the facsimile and
                     // Versandstrasse checks, which treat "-1" as "no signer". The change is made
                     // on the request object itself, so create_paketdoc later sees "-1" as well.
-                    if (dokument.TGNrUnterschriftLinks.ToString() == "")
+                    if (dokument.TGNrUnterschriftLinks == "")
                         dokument.TGNrUnterschriftLinks = "-1";
-                    if (dokument.TGNrUnterschriftRechts.ToString() == "")
+                    if (dokument.TGNrUnterschriftRechts == "")
                         dokument.TGNrUnterschriftRechts = "-1";
 
                     if (dokument.FaksimileUnterschrift.ToUpper() == "YES")
                     {
                         // A facsimile needs at least the left signer; the right signer is
                         // optional.
-                        if (dokument.TGNrUnterschriftLinks.ToString() == "-1")
+                        if (dokument.TGNrUnterschriftLinks == "-1")
                         {
                             return "Faksimile Unterschrift benötigt mit den Parameter TGUnterschriftLinks";
                         }
@@ -163,9 +163,9 @@ namespace zz_api_doccreate_demo
                         // After the normalisation above this value is never empty, so the left
                         // image file is always looked up, named after the TG number with a ".jpg"
                         // suffix, for example unterschriftenpath + "1234.jpg".
-                        if (dokument.TGNrUnterschriftLinks.ToString() != "")
+                        if (dokument.TGNrUnterschriftLinks != "")
                         {
-                            string filename = unterschriftenpath + dokument.TGNrUnterschriftLinks.ToString() + ".jpg";
+                            string filename = unterschriftenpath + dokument.TGNrUnterschriftLinks + ".jpg";
                             if (System.IO.File.Exists(filename) == false)
                             {
                                 return "Image Unterschrift links " + dokument.TGNrUnterschriftLinks + " ist nicht vorhanden";
@@ -173,9 +173,9 @@ namespace zz_api_doccreate_demo
 
                         }
 
-                        if (dokument.TGNrUnterschriftRechts.ToString() != "-1")
+                        if (dokument.TGNrUnterschriftRechts != "-1")
                         {
-                            string filename = unterschriftenpath + dokument.TGNrUnterschriftRechts.ToString() + ".jpg";
+                            string filename = unterschriftenpath + dokument.TGNrUnterschriftRechts + ".jpg";
                             if (System.IO.File.Exists(filename) == false)
                             {
                                 return "Image Unterschrift rechts " + dokument.TGNrUnterschriftRechts + " ist nicht vorhanden";
@@ -604,11 +604,11 @@ namespace zz_api_doccreate_demo
             // As_Faksimile as "True" there and sets "False" otherwise.
             if (form.digitaleunterschrift == true)
             {
-                clsdata.As_Faksimile = ("True");
+                clsdata.As_Faksimile = "True";
             }
             else
             {
-                clsdata.As_Faksimile = ("False");
+                clsdata.As_Faksimile = "False";
             }
 
             // The document record must exist before generation, because the generator and
@@ -669,7 +669,7 @@ namespace zz_api_doccreate_demo
                 clsdata.barcode_textposition = db.dsdaten.Tables[0].Rows[0]["barcodetextposition"].ToString();
             }
 
-            DocGenerator_from_EDOKA gendok = new DocGenerator_from_EDOKA(connectionstring, "", key.ToString());
+            DocGenerator_from_EDOKA gendok = new DocGenerator_from_EDOKA(connectionstring, "", key);
             clsdok doq = new clsdok("", "", "", "");
 
             doq = gendok.Generate_Doc_EDOKA(dokumentid, ref clsdata);
