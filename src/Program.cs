@@ -487,20 +487,20 @@ namespace zz_api_doccreate_demo
             form.zustelladresse = "";
             form.dokumenttypnr = dokument.VorlagenTypID;
             form.unterschriftLinks = db.Get_Mitarbeiternr(dokument.TGNrUnterschriftLinks).ToString();
-            form.unterschriftRehts = db.Get_Mitarbeiternr(dokument.TGNrUnterschriftRechts).ToString();
+            form.unterschriftRechts = db.Get_Mitarbeiternr(dokument.TGNrUnterschriftRechts).ToString();
             form.verantwortlich = db.Get_Mitarbeiternr(dokument.TGNrVerantwortlich).ToString();
             form.ersteller = db.Get_Mitarbeiternr(dokument.TGNrErsteller).ToString();
             form.team = db.Get_Teamnr(form.ersteller).ToString();
 
             form.digitaleunterschrift = false;
-            form.frormularOhneUnterschrift = dokument.OhneUnterschrift == "Yes";
+            form.formularOhneUnterschrift = dokument.OhneUnterschrift == "Yes";
             form.zustaendigkube = db.Get_Mitarbeiternr(dokument.TGNrVerantwortlich).ToString();
             form.status = "-1";
             form.dokumentdatum = DateTime.Now.ToString("dd.MM.yyyy");
             // The request's Dokumentdatum replaces the current date set on the line above.
             form.dokumentdatum = dokument.Dokumentdatum;
 
-            form.frormularOhneUnterschrift = dokument.OhneUnterschrift == "Yes";
+            form.formularOhneUnterschrift = dokument.OhneUnterschrift == "Yes";
 
             form.bezeichnung = dokument.Bezeichnung;
 
@@ -528,7 +528,7 @@ namespace zz_api_doccreate_demo
             if (clsdata.Unterschrift_Links == "0")
                 clsdata.Unterschrift_Links = "-1";
 
-            clsdata.Unterschrift_Rechts = form.unterschriftRehts;
+            clsdata.Unterschrift_Rechts = form.unterschriftRechts;
             if (clsdata.Unterschrift_Rechts == "0")
                 clsdata.Unterschrift_Rechts = "-1";
 
@@ -543,7 +543,7 @@ namespace zz_api_doccreate_demo
 
             clsdata.Bezeichnung = form.bezeichnung;
             clsdata.dokumentwerte = form.dokumentwerte;
-            clsdata.Form_ohne_Unterschrift = form.frormularOhneUnterschrift.ToString();
+            clsdata.Form_ohne_Unterschrift = form.formularOhneUnterschrift.ToString();
             clsdata.approval1 = 0;
             clsdata.approval2 = 0;
             clsdata.approved = 0;

@@ -14,7 +14,7 @@ namespace DOCGEN.Generator
         public string zustelladresse;
         public string dokumenttypnr;
         public string unterschriftLinks;
-        public string unterschriftRehts;
+        public string unterschriftRechts;
         public string verantwortlich;
         public string ersteller;
         public string team;
@@ -23,7 +23,7 @@ namespace DOCGEN.Generator
         public string dokumentdatum;
         public string bezeichnung;
         public bool digitaleunterschrift;
-        public bool frormularOhneUnterschrift;
+        public bool formularOhneUnterschrift;
         public Erstellungsart erstellungsart;
     }
 }
