@@ -670,17 +670,17 @@ namespace zz_api_doccreate_demo
             }
 
             DocGenerator_from_EDOKA gendok = new DocGenerator_from_EDOKA(connectionstring, "", key);
-            clsdok doq = new clsdok("", "", "", "");
+            clsdok dok = new clsdok("", "", "", "");
 
-            doq = gendok.Generate_Doc_EDOKA(dokumentid, ref clsdata);
+            dok = gendok.Generate_Doc_EDOKA(dokumentid, ref clsdata);
 
-            db.Save_To_DB(dokumentid, "", doq.dokument);
+            db.Save_To_DB(dokumentid, "", dok.dokument);
 
             clsdata = null;
             form = null;
             db = null;
             gendok = null;
-            doq = null;
+            dok = null;
             return dokumentid;
         }
 
