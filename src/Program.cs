@@ -18,7 +18,6 @@ namespace zz_api_doccreate_demo
 
         static void Main(string[] args)
         {
-            bool atacher_added = false;
             string json = File.ReadAllText(args.Length > 0 ? args[0] : @"E:\Software-Projekte\OnDoc\APIJson\PAKET.json");
 
             DokumentCreate paket = new DokumentCreate();
@@ -40,7 +39,6 @@ namespace zz_api_doccreate_demo
                 { 
                     string id = "ATT" + RandomString(19, false);
                     dokument.DokumentID = id;
-                    atacher_added = true;
                     continue;
                 }
                 dokument.DokumentID = create_paketdoc(dokument, paket, "");
