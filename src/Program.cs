@@ -37,8 +37,7 @@ namespace zz_api_doccreate_demo
             {
                 if (dokument.PDFDoc != "" && dokument.PDFDoc != null)
                 { 
-                    string id = "ATT" + RandomString(19, false);
-                    dokument.DokumentID = id;
+                    dokument.DokumentID = "ATT" + RandomString(19, false);
                     continue;
                 }
                 dokument.DokumentID = create_paketdoc(dokument, paket, "");
